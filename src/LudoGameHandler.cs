@@ -41,6 +41,10 @@ public class LudoGameHandler : MonoBehaviour {
     private int howManyPlayers = 1;
 
     void Awake() {
+        // What the game server hands on from the other players reaches this board.
+        GameServer.Instance.onTurn = turnId => TurnChanged(turnId);
+        GameServer.Instance.onDice = DiceRollWithdnum;
+        GameServer.Instance.onMove = MoveOpponent;
     }
 
     void Start() {
@@ -55,8 +59,8 @@ public class LudoGameHandler : MonoBehaviour {
 
         SetUpBoard(GameManager.Instance.GetPlayerSeat());
 
+        ActivateOtherPlayers();
         if (GameManager.Instance.GType == "offline") {
-            ActivateOtherPlayers();
             TurnChanged(0);
         }
 
@@ -108,12 +112,12 @@ public class LudoGameHandler : MonoBehaviour {
     }
 
     void ActivateOtherPlayers() {
-        LudoPlayerList[(playerSeat + 2) % 4].gameObject.SetActive(true);
+        LudoPlayerList[GetListId((playerSeat + 2) % 4)].gameObject.SetActive(true);
         if (howManyPlayers >= 3) {
-            LudoPlayerList[(playerSeat + 1) % 4].gameObject.SetActive(true);
+            LudoPlayerList[GetListId((playerSeat + 1) % 4)].gameObject.SetActive(true);
         }
         if (howManyPlayers == 4) {
-            LudoPlayerList[(playerSeat + 3) % 4].gameObject.SetActive(true);
+            LudoPlayerList[GetListId((playerSeat + 3) % 4)].gameObject.SetActive(true);
         }
     }
 
@@ -703,14 +707,15 @@ public class LudoGameHandler : MonoBehaviour {
     }
 
     public void SendMoveToServer(int pieceNumber, int dicenum) {
-        if (GameManager.Instance.GType != "offline") {
-        
+        // Only this player's moves go out; the others' come in through MoveOpponent.
+        if (GameManager.Instance.GType != "offline" && currentLudoPlayer == playerMe) {
+            GameServer.Instance.SendMove((pieceNumber + 1) * 10 + dicenum);
         }
     }
 
     public void SendDiceToServer(int dicenum) {
         if (GameManager.Instance.GType != "offline") {
-         
+            GameServer.Instance.SendDice(dicenum);
         }
     }
 

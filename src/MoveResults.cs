@@ -1,0 +1,6 @@
+public enum MoveResults {
+    ERROR,
+    MOVED,
+    CONSUMEDENEMY,
+    COMPLETED
+}
