@@ -251,7 +251,7 @@ public class LudoGameHandler : MonoBehaviour {
             int counter = 0;
             // Pieces are restacked by row so that those lower on screen are drawn later; sibling
             // indices start at 2 to stay above the first children.
-            for (int j = 0; j < 15; j++) {
+            for (int j = 0; j <= 15; j++) {
                 for (int k = 0; k < 4; k++) {
                     if (distances[k] == j) {
                         RectTransform o1 = LudoPlayerList[i].piece[k].GetComponent<RectTransform>();
@@ -262,6 +262,8 @@ public class LudoGameHandler : MonoBehaviour {
             }
 
         }
+        // Set again once all are placed, since the later players' moves push it down.
+        currentLudoPlayer.GetComponent<RectTransform>().SetSiblingIndex(3);
     }
 
     public void DiceRollWithdnum(int dnum) {
