@@ -72,7 +72,7 @@ public class LudoGameHandler : MonoBehaviour {
             LudoPlayerList[2].statusLbl.text = OpponentsName[rand];
 
             LudoPlayerList[2].playerPic.gameObject.SetActive(true);
-            LudoPlayerList[2].playerPic.GetComponent<Image>().sprite = OpponentsImages[rand];
+            LudoPlayerList[2].playerPic.sprite = OpponentsImages[rand];
 
         }
     }
@@ -91,7 +91,7 @@ public class LudoGameHandler : MonoBehaviour {
             for (int j = 0; j < LudoPlayerList[i].piece.Length; j++) {
                 // Sprites are chosen relative to the local seat so the same colours follow the
                 // rotation; the modulo keeps the index in 0..3.
-                LudoPlayerList[i].piece[j].piece.GetComponent<Image>().sprite = PiecesType[(playerSeatPos + i) % 4];
+                LudoPlayerList[i].piece[j].piece.sprite = PiecesType[(playerSeatPos + i) % 4];
             }
         }
     }

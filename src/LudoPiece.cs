@@ -111,10 +111,10 @@ public class LudoPiece : MonoBehaviour {
     }
     public void SetSelected(bool select) {
         if (select) {
-            border.GetComponent<Image>().color = Color.gray;
+            border.color = Color.gray;
         }
         else {
-            border.GetComponent<Image>().color = Color.white;
+            border.color = Color.white;
         }
     }
 }
