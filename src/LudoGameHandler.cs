@@ -231,22 +231,21 @@ public class LudoGameHandler : MonoBehaviour {
     private void ReorderZ() {
         for (int i = 0; i < LudoPlayerList.Count; i++) {
             int[] distances = new int[4];
-            RectTransform o = LudoPlayerList[i].GetComponent<RectTransform>();
+            RectTransform playerRect = LudoPlayerList[i].GetComponent<RectTransform>();
 
             if (LudoPlayerList[i] == currentLudoPlayer) {
                 // The player whose turn it is is moved to index 3 so its pieces draw on top of the
                 // others.
-                o.SetSiblingIndex(3);
+                playerRect.SetSiblingIndex(3);
             } else {
-                o.SetSiblingIndex(i);
+                playerRect.SetSiblingIndex(i);
             }
 
             for (int k = 0; k < 4; k++) {
                 // Turns a piece's local y into a row: 316 is the board's lower edge offset and
                 // 52.5 the cell size, e.g. y = -316 gives row 0 and distance 15.
-                float dist = (316.0f + LudoPlayerList[i].piece[k].GetComponent<RectTransform>().localPosition.y) / 52.5f;
-                int dist2 = 15 - Mathf.RoundToInt(dist);
-                distances[k] = dist2;
+                float row = (316.0f + LudoPlayerList[i].piece[k].GetComponent<RectTransform>().localPosition.y) / 52.5f;
+                distances[k] = 15 - Mathf.RoundToInt(row);
             }
             int counter = 0;
             // Pieces are restacked by row so that those lower on screen are drawn later; sibling
@@ -254,8 +253,8 @@ public class LudoGameHandler : MonoBehaviour {
             for (int j = 0; j <= 15; j++) {
                 for (int k = 0; k < 4; k++) {
                     if (distances[k] == j) {
-                        RectTransform o1 = LudoPlayerList[i].piece[k].GetComponent<RectTransform>();
-                        o1.SetSiblingIndex(2 + counter);
+                        RectTransform pieceRect = LudoPlayerList[i].piece[k].GetComponent<RectTransform>();
+                        pieceRect.SetSiblingIndex(2 + counter);
                         counter++;
                     }
                 }
