@@ -395,9 +395,9 @@ public class LudoGameHandler : MonoBehaviour {
     IEnumerator BotMovePiece(float delay) {
         yield return new WaitForSeconds(delay);
         // Unused slots are left at 0 so the board can skip them.
-        int[] dicenum = new int[4];
+        int[] dicenum = new int[MaxSubDice];
         if (totalDiceinturn > 1) {
-            for (int i = 0; i < 4; i++) {
+            for (int i = 0; i < MaxSubDice; i++) {
                 dicenum[i] = 0;
                 if (currentLudoPlayer.diceNumbers[i].isUnused) {
                     dicenum[i] = currentLudoPlayer.diceNumbers[i].NumberOnDice;
